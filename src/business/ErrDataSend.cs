@@ -1,0 +1,212 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Text;
+
+namespace SolriVia.business
+{
+    internal class ErrDataSend
+    {
+        public static void DataSend()
+        {
+            //失敗したデータの送信
+            var files = Directory.EnumerateFiles(Path.Combine(Constants.BaseFilePath, "logs", "Err"), "*.json");
+            if (files.Count() > 0)
+            {
+                try
+                {
+                    using (HttpClient httpClient = new HttpClient())
+                    {
+                        int successCount = 0;
+                        int failCount = 0;
+
+                        foreach (string file in files)
+                        {
+                            string jsonContent = File.ReadAllText(file);
+
+                            try
+                            {
+                                StringContent content = new StringContent(jsonContent, Encoding.UTF8, "application/json");
+                                httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Properties.Settings.Default.Token);
+                                HttpResponseMessage response = httpClient.PostAsync(Properties.Settings.Default.PostURL, content).Result;
+                                if (!response.IsSuccessStatusCode)
+                                    throw new System.Net.Http.HttpRequestException();
+
+                                // Success: delete the file
+                                File.Delete(file);
+                                successCount++;
+                            }
+                            catch (HttpRequestException ex)
+                            {
+                                string exceptionMessage = "DataSend HttpRequestException Message:" + ex.Message + " StackTrace:" + ex.StackTrace;
+                                Constants.logger.Error(exceptionMessage);
+                                ErrorFileWrite.CreateErrorLog(jsonContent);
+                                failCount++;
+                            }
+                            catch (Exception ex)
+                            {
+                                string exceptionMessage = "DataSend HttpRequestException Message:" + ex.Message + " StackTrace:" + ex.StackTrace;
+                                Constants.logger.Error(exceptionMessage);
+                                ErrorFileWrite.CreateErrorLog(jsonContent);
+                                failCount++;
+                            }
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    string exceptionMessage = "DataSend HttpRequestException Message:" + ex.Message + " StackTrace:" + ex.StackTrace;
+                    Constants.logger.Error(exceptionMessage);
+                }
+                finally
+                {
+                    Constants.ErrorSendData.Clear();
+                }
+            }
+        }
+
+        public static void DataSendOld()
+        {
+            //失敗したデータの送信
+            var files = Directory.EnumerateFiles(Path.Combine(Constants.BaseFilePath, "logs", "Err"), "*.log");
+            if (files.Count() != 0)
+            {
+                try
+                {
+                    using (HttpClient httpClient = new HttpClient())
+                    {
+                        //ファイルの読み込み
+                        foreach (var file in files)
+                        {
+                            string[] lines = System.IO.File.ReadAllLines(file);
+                            foreach (string line in lines)
+                            {
+                                // ファイルからデータを読み込んでConstants.ErrorSendDataにAdd
+                                string tempData = line.Remove(line.Length - 1, 1);
+                                //バイトに直して、後ろから','を検索
+                                Encoding enc = Encoding.GetEncoding("Shift_JIS");
+                                byte[] buf = enc.GetBytes(tempData);
+                                int colum = 0;
+                                string[] temps = new string[4];
+                                string[] data = new string[4];
+                                int strLength = buf.Length;
+                                int str = 0;
+                                for (int num = buf.Length; num > 0; num--)
+                                {
+                                    if (colum < 3)
+                                    {
+                                        if (enc.GetString(buf, num - 1, 1) == ",")
+                                        {
+                                            str = strLength - num;
+                                            temps[colum] = enc.GetString(buf, strLength - str, str);
+                                            strLength = strLength - str - 1;
+                                            colum++;
+                                        }
+                                    }
+                                    else
+                                    {
+                                        temps[colum] = enc.GetString(buf, 0, strLength);
+                                        colum = 0;
+                                        break;
+                                    }
+                                }
+
+                                data[0] = temps[3];
+                                data[1] = temps[2];
+                                data[2] = temps[1];
+                                data[3] = temps[0];
+
+                                Constants.ErrorSendData.Add(data);
+                            }
+
+                            // JSONデータの作成
+                            StringContent content = new StringContent(CreateJsonOld(), Encoding.UTF8, "application/json");
+                            // ヘッダー追加
+                            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Properties.Settings.Default.Token);
+                            HttpResponseMessage response = httpClient.PostAsync(Properties.Settings.Default.PostURL, content).Result;
+                            if (!response.IsSuccessStatusCode)
+                            {
+                                throw new HttpRequestException();
+                            }
+
+                            //Logファイルの削除
+                            File.Delete(file);
+                        }
+                    }
+                }
+                catch (Exception)
+                {
+                }
+                finally
+                {
+                    Constants.ErrorSendData.Clear();
+                }
+            }
+        }
+
+        private static string CreateJson(List<Dictionary<string, object>> chunk)
+        {
+            return Newtonsoft.Json.JsonConvert.SerializeObject(chunk);
+        }
+
+        private static string CreateJsonOld()
+        {
+            List<Dictionary<string, object>> postValueList = new List<Dictionary<string, object>>();
+
+            String userName = "";
+            string[] tempData = new string[6];
+            Int32 myCount = 0;
+            Boolean temp = false;
+            foreach (string[] data in Constants.ErrorSendData)
+            {
+                if (userName == "")
+                {
+                    userName = data[0];
+                    myCount++;
+                    tempData[0] = userName;
+                    tempData[1] = data[1];
+                    tempData[2] = data[1];
+                    tempData[3] = data[2];
+                    tempData[4] = data[3];
+                    tempData[5] = myCount.ToString();
+                }
+                else if (userName != data[0])
+                {
+                    var model = new PostDataModel(tempData);
+                    postValueList.Add(model.Postdata);
+
+                    userName = data[0];
+                    myCount = 1;
+                    tempData[0] = userName;
+                    tempData[1] = data[1];
+                    tempData[2] = data[1];
+                    tempData[3] = data[2];
+                    tempData[4] = data[3];
+                    tempData[5] = myCount.ToString();
+
+                    temp = false;
+                }
+                else
+                {
+                    myCount++;
+                    tempData[2] = data[1];
+                    tempData[5] = myCount.ToString();
+
+                    temp = true;
+                }
+            }
+
+            if (temp)
+            {
+                var model = new PostDataModel(tempData);
+                postValueList.Add(model.Postdata);
+            }
+
+            return Newtonsoft.Json.JsonConvert.SerializeObject(postValueList);
+        }
+    }
+}

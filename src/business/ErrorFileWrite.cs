@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json;
+
+namespace SolriVia.business
+{
+    internal class ErrorFileWrite
+    {
+        public static void CreateErrorLog(string jsonPostData)
+        {
+            try
+            {
+                // ログファイル名はシステム時刻+「.json」
+                DateTime sysTime = DateTime.Now;
+                string fileName = sysTime.ToString("yyyyMMdd_HHmmss") + ".json";
+
+                // フォルダチェック
+                string outPutPath = Path.Combine(Constants.BaseFilePath, "logs", "Err");
+
+                if (!Directory.Exists(outPutPath))
+                {
+                    Directory.CreateDirectory(outPutPath);
+                }
+
+                // Jsonファイル
+                File.WriteAllText(Path.Combine(outPutPath, fileName), jsonPostData);
+            }
+            catch (Exception ex)
+            {
+                string exceptionMessage = "Post HttpRequestException Message:" + ex.Message + " StackTrace:" + ex.StackTrace;
+                Constants.logger.Error(exceptionMessage);
+            }
+        }
+
+        public static string GetPendingLog()
+        {
+            List<Dictionary<string, object>> postValueList = new List<Dictionary<string, object>>();
+
+            string userName = "";
+            string[] tempData = new string[6];
+            int myCount = 0;
+            bool temp = false;
+
+            try
+            {
+                foreach (string[] data in Constants.SendData)
+                {
+                    if (userName == "")
+                    {
+                        userName = data[0];
+                        myCount++;
+                        tempData[0] = userName;
+                        tempData[1] = data[1];
+                        tempData[2] = data[1];
+                        tempData[3] = data[2];
+                        tempData[4] = data[3];
+                        tempData[5] = myCount.ToString();
+                    }
+                    else if (userName != data[0])
+                    {
+                        var model = new PostDataModel(tempData);
+                        postValueList.Add(model.Postdata);
+
+                        userName = data[0];
+                        myCount = 1;
+                        tempData[0] = userName;
+                        tempData[1] = data[1];
+                        tempData[2] = data[1];
+                        tempData[3] = data[2];
+                        tempData[4] = data[3];
+                        tempData[5] = myCount.ToString();
+
+                        temp = false;
+                    }
+                    else
+                    {
+                        myCount++;
+                        tempData[2] = data[1];
+                        tempData[5] = myCount.ToString();
+
+                        temp = true;
+                    }
+                }
+
+                if (temp)
+                {
+                    var model = new PostDataModel(tempData);
+                    postValueList.Add(model.Postdata);
+                }
+            }
+            catch (Exception ex)
+            {
+                string exceptionMessage = "GetPendingLog Exception Message:" + ex.Message + " StackTrace:" + ex.StackTrace;
+                Constants.logger.Error(exceptionMessage);
+            }
+
+            return JsonConvert.SerializeObject(postValueList);
+        }
+    }
+}
