@@ -44,14 +44,12 @@ namespace SolriVia.business
                             {
                                 string exceptionMessage = "DataSend HttpRequestException Message:" + ex.Message + " StackTrace:" + ex.StackTrace;
                                 Constants.logger.Error(exceptionMessage);
-                                ErrorFileWrite.CreateErrorLog(jsonContent);
                                 failCount++;
                             }
                             catch (Exception ex)
                             {
                                 string exceptionMessage = "DataSend HttpRequestException Message:" + ex.Message + " StackTrace:" + ex.StackTrace;
                                 Constants.logger.Error(exceptionMessage);
-                                ErrorFileWrite.CreateErrorLog(jsonContent);
                                 failCount++;
                             }
                         }

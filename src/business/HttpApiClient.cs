@@ -276,7 +276,8 @@ namespace SolriVia.business
                 string afterPath = Path.Combine(Constants.BaseFilePath, "logs", "Send");
                 string errPath = Path.Combine(Constants.BaseFilePath, "logs", "Err");
 
-                //失敗フォルダ作成
+                //成功・失敗フォルダ作成
+                Directory.CreateDirectory(afterPath);
                 Directory.CreateDirectory(errPath);
 
                 if (string.IsNullOrEmpty(Properties.Settings.Default.Token))

@@ -16,6 +16,7 @@ namespace SolriVia.common
     {
         public static void initialize()
         {
+            debugMode();
             initLocalUserFile();
         }
 
@@ -51,6 +52,7 @@ namespace SolriVia.common
                 StreamReader sr = new StreamReader(Constants.InstallerFilePath, Encoding.UTF8);
                 LocalUserSettingModel info = (LocalUserSettingModel)serializer.Deserialize(sr);
                 sr.Close();
+                Constants.localUserSetting = info;
             }
 
             // userSetting.xml あるとき　→　localUserSetting.xml がある　→　内容を取得しサインイン状態　を確認する

@@ -18,7 +18,7 @@ namespace SolriVia.common
         {
             // hintMaxLines: 1 limits the title to one line. The message follows as a second text
             // element.
-            ToastContentBuilder.AddText("WorkLog PC Connector", hintMaxLines: 1).AddText(message).AddCustomTimeStamp(new DateTime(2017, 04, 15, 19, 45, 0, DateTimeKind.Utc)).Show();
+            ToastContentBuilder.AddText("WorkLog PC Connector", hintMaxLines: 1).AddText(message).AddCustomTimeStamp(DateTime.Now).Show();
         }
     }
 }
