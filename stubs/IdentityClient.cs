@@ -1,7 +1,7 @@
 /*
  * 代替 (stand-in): Azure AD B2C のサインインサービスとそのクライアント (Microsoft.Identity.Client)。
  * ExecuteAsync は呼び出したスレッドで小さなモーダルのサインイン画面を出す (タイトルは権限のポリシー名)。
- *   OK                     : 入力したユーザー名・ポリシー・時刻 (exp 付き) から署名なしの JWT 形式の IdToken を作り、
+ *   OK (ユーザー名の入力後): 入力したユーザー名・ポリシー・時刻 (exp 付き) から署名なしの JWT 形式の IdToken を作り、
  *                            アカウントをキャッシュに加える
  *   キャンセル             : AADB2C90091 を含む MsalServiceException
  *   パスワードを忘れた場合 : AADB2C90118 を含む MsalServiceException
@@ -300,6 +300,8 @@ namespace Microsoft.Identity.Client
             Controls.Add(new Label { Text = "ユーザー名", Left = 12, Top = 10, Width = 296 });
             Controls.AddRange(new Control[] { usernameBox, ok, cancel, forgot });
             AcceptButton = ok;
+            ok.Enabled = false;
+            usernameBox.TextChanged += (sender, e) => ok.Enabled = usernameBox.Text.Trim().Length > 0;
         }
 
         public string Username => usernameBox.Text;

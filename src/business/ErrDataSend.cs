@@ -13,7 +13,8 @@ namespace SolriVia.business
     {
         public static void DataSend()
         {
-            //失敗したデータの送信
+            //失敗したデータの送信 (失敗フォルダが無ければ作成)
+            Directory.CreateDirectory(Path.Combine(Constants.BaseFilePath, "logs", "Err"));
             var files = Directory.EnumerateFiles(Path.Combine(Constants.BaseFilePath, "logs", "Err"), "*.json");
             if (files.Count() > 0)
             {
@@ -69,7 +70,8 @@ namespace SolriVia.business
 
         public static void DataSendOld()
         {
-            //失敗したデータの送信
+            //失敗したデータの送信 (失敗フォルダが無ければ作成)
+            Directory.CreateDirectory(Path.Combine(Constants.BaseFilePath, "logs", "Err"));
             var files = Directory.EnumerateFiles(Path.Combine(Constants.BaseFilePath, "logs", "Err"), "*.log");
             if (files.Count() != 0)
             {
