@@ -56,6 +56,7 @@ namespace SolriVia.business
                         tempData[3] = data[2];
                         tempData[4] = data[3];
                         tempData[5] = myCount.ToString();
+                        temp = true;
                     }
                     else if (userName != data[0])
                     {
@@ -71,7 +72,7 @@ namespace SolriVia.business
                         tempData[4] = data[3];
                         tempData[5] = myCount.ToString();
 
-                        temp = false;
+                        temp = true;
                     }
                     else
                     {

@@ -187,6 +187,7 @@ namespace SolriVia.business
                         tempData[3] = data[2];
                         tempData[4] = data[3];
                         tempData[5] = myCount.ToString();
+                        temp = true;
                     }
                     else if (userName != data[0])
                     {
@@ -202,7 +203,7 @@ namespace SolriVia.business
                         tempData[4] = data[3];
                         tempData[5] = myCount.ToString();
 
-                        temp = false;
+                        temp = true;
                     }
                     else
                     {

@@ -28,9 +28,15 @@ namespace SolriVia.Tests
 
         protected AppTest()
         {
-            if (Directory.Exists(Constants.BaseFilePath))
-                Directory.Delete(Constants.BaseFilePath, true);
+            // アプリケーションログ (logs/*.log) は Logger が開いたままなので残す
             Directory.CreateDirectory(Constants.BaseFilePath);
+            foreach (string name in new[] { Constants.BeforePostPath, Constants.PostLogPath, Constants.PostErrPath })
+            {
+                if (Directory.Exists(LogsDir(name)))
+                    Directory.Delete(LogsDir(name), true);
+            }
+            foreach (string file in Directory.GetFiles(Constants.BaseFilePath))
+                File.Delete(file);
             Constants.SendData.Clear();
             Constants.localUserSetting = new model.LocalUserSettingModel();
             Properties.Settings.Default.Reset();

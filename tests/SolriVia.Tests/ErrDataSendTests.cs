@@ -1,0 +1,50 @@
+using SolriVia.business;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace SolriVia.Tests
+{
+    public class ErrDataSendTests : AppTest
+    {
+        private const string Json = "[{\"logs\":{\"windowTitle\":\"A\"},\"version\":\"1\"}]";
+
+        [Fact]
+        public void DataSendResendsFailedPostsAndKeepsOneFileWhileRefused()
+        {
+            Directory.CreateDirectory(LogsDir(Constants.PostErrPath));
+            File.WriteAllText(Path.Combine(LogsDir(Constants.PostErrPath), "20261218_090000.json"), Json);
+
+            server.Status = 500;
+            ErrDataSend.DataSend();
+            Assert.Single(Files(Constants.PostErrPath));
+
+            server.Status = 200;
+            ErrDataSend.DataSend();
+            Assert.Empty(Files(Constants.PostErrPath));
+            Assert.Equal(new[] { Json, Json }, server.Requests.Select(r => r.Body));
+            Assert.All(server.Requests, r => Assert.Equal("Bearer token-1", r.Authorization));
+        }
+
+        [Fact]
+        public void DataSendOldParsesOldLogLinesFromTheRight()
+        {
+            Directory.CreateDirectory(LogsDir(Constants.PostErrPath));
+            File.WriteAllLines(Path.Combine(LogsDir(Constants.PostErrPath), "old.log"), new[]
+            {
+                "タイトル, カンマ付き,2026/12/18 09:00:00,pc,app,",
+                "タイトル, カンマ付き,2026/12/18 09:00:01,pc,app,",
+            });
+
+            ErrDataSend.DataSendOld();
+
+            Assert.Empty(Files(Constants.PostErrPath, "*.log"));
+            var logs = Newtonsoft.Json.Linq.JArray.Parse(server.Requests.Single().Body).Single()["logs"];
+            Assert.Equal("タイトル, カンマ付き", (string)logs["windowTitle"]);
+            Assert.Equal("2026/12/18 09:00:01", (string)logs["end_time"]);
+            Assert.Equal("pc", (string)logs["machineName"]);
+            Assert.Equal("app", (string)logs["appName"]);
+            Assert.Equal(2, (int)logs["doc_count"]);
+        }
+    }
+}
