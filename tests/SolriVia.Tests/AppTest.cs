@@ -28,6 +28,12 @@ namespace SolriVia.Tests
 
         protected AppTest()
         {
+            Reset();
+        }
+
+        // Constants の静的な値 (BaseFilePath) は、これを JIT するときに決まるので、環境変数を設定した後で呼ぶ
+        private void Reset()
+        {
             // アプリケーションログ (logs/*.log) は Logger が開いたままなので残す
             Directory.CreateDirectory(Constants.BaseFilePath);
             foreach (string name in new[] { Constants.BeforePostPath, Constants.PostLogPath, Constants.PostErrPath })
@@ -41,11 +47,12 @@ namespace SolriVia.Tests
             Constants.localUserSetting = new model.LocalUserSettingModel();
             Properties.Settings.Default.Reset();
             Properties.Settings.Default.PostURL = server.Url + "post";
+            Properties.Settings.Default["ChexkB2CURL"] = server.Url + "check";
             Properties.Settings.Default.Token = "token-1";
             Properties.Settings.Default.signinstate = true;
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             server.Dispose();
         }
@@ -81,7 +88,7 @@ namespace SolriVia.Tests
         private readonly HttpListener listener = new HttpListener();
         public readonly List<(string Path, string Authorization, string Body)> Requests = new List<(string, string, string)>();
         public int Status = 200;
-        public string Body = "{}";
+        public string Body = "{\"code\":\"0\"}";
         public string Url { get; }
 
         public StubServer()

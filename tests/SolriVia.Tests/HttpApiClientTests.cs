@@ -34,10 +34,9 @@ namespace SolriVia.Tests
         {
             AddRows();
             new HttpApiClient().Post(null, EventArgs.Empty);
-            WaitFor(() => Files(Constants.PostLogPath).Length == 1);
+            WaitFor(() => Files(Constants.PostLogPath).Length == 1 && Constants.SendData.Count == 0);
             Assert.Equal("Bearer token-1", server.Requests.Single().Authorization);
             AssertGrouped(server.Requests.Single().Body);
-            Assert.Empty(Constants.SendData);
 
             server.Status = 401;
             AddRows();
