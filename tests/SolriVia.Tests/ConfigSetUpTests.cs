@@ -21,5 +21,21 @@ namespace SolriVia.Tests
             Assert.True(Properties.Settings.Default.signinstate);
             Assert.Equal("stored", Properties.Settings.Default.Token);
         }
+
+        [Fact]
+        public void FirstRunTakesTheInstallersSettings()
+        {
+            Directory.CreateDirectory(Constants.InstallerBaseFilePath);
+            File.WriteAllText(Constants.InstallerFilePath, "<localUserSetting><appSettings><userId>installer-user</userId></appSettings></localUserSetting>");
+            try
+            {
+                ConfigSetUp.initialize();
+                Assert.Contains("installer-user", File.ReadAllText(Constants.LocalUserSettingPath));
+            }
+            finally
+            {
+                File.Delete(Constants.InstallerFilePath);
+            }
+        }
     }
 }

@@ -39,7 +39,7 @@ namespace SolriVia.Tests
         }
 
         [Fact]
-        public void StartSignedInSendsWhatWasLeftAndSamplesTheForegroundWindow()
+        public void StartSignedInChecksTheAccountAndSamplesTheForegroundWindow()
         {
             WaitFor(() => server.Requests.Any(r => r.Path == new Uri(Properties.Settings.Default.ChexkB2CURL).AbsolutePath));
 
@@ -70,7 +70,15 @@ namespace SolriVia.Tests
         public void ExitKeepsUnsentRowsInBeforePost()
         {
             Constants.SendData.Add(new[] { "A", "2026/12/18 09:00:00", "pc", "app" });
-            Click("終了");
+            // 終了はメッセージループ (Application.Run) の中で押され、ループを終わらせる
+            EventHandler exit = null;
+            exit = (sender, e) =>
+            {
+                Application.Idle -= exit;
+                Click("終了");
+            };
+            Application.Idle += exit;
+            Application.Run();
             Assert.Contains("\"windowTitle\":\"A\"", File.ReadAllText(Files(Constants.BeforePostPath).Single()));
             Assert.False(app.notifyIcon.Visible);
         }
