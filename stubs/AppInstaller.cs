@@ -85,7 +85,6 @@ namespace Windows.Management.Deployment
 {
     public enum AddPackageByAppInstallerOptions
     {
-        None = 0,
         ForceTargetAppShutdown = 64
     }
 
