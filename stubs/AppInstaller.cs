@@ -45,7 +45,7 @@ namespace Windows.ApplicationModel
 
     public sealed class Package
     {
-        internal static readonly Version RunningVersion = (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).GetName().Version;
+        private static readonly AssemblyName Running = (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).GetName();
 
         internal Package(string fullName)
         {
@@ -53,7 +53,7 @@ namespace Windows.ApplicationModel
         }
 
         public static Package Current { get; } = new Package(
-            (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).GetName().Name + "_" + RunningVersion + "_neutral__local");
+            Running.Name + "_" + Running.Version + "_neutral__local");
 
         public PackageId Id { get; }
 
@@ -67,7 +67,7 @@ namespace Windows.ApplicationModel
                 try
                 {
                     Version offered = Version.Parse((string)XDocument.Load(uri).Root.Attribute("Version"));
-                    return new PackageUpdateAvailabilityResult(offered > RunningVersion
+                    return new PackageUpdateAvailabilityResult(offered > Running.Version
                         ? PackageUpdateAvailability.Available
                         : PackageUpdateAvailability.NoUpdates);
                 }
