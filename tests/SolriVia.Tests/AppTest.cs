@@ -26,9 +26,13 @@ namespace SolriVia.Tests
 
         protected readonly StubServer server = new StubServer();
 
+        /// <summary>標準出力 (トーストと App Installer の代替が書く)</summary>
+        protected readonly StringWriter output = new StringWriter();
+
         protected AppTest()
         {
             Reset();
+            Console.SetOut(output);
         }
 
         // Constants の静的な値 (BaseFilePath) は、これを JIT するときに決まるので、環境変数を設定した後で呼ぶ

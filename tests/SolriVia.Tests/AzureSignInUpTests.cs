@@ -13,12 +13,10 @@ namespace SolriVia.Tests
 {
     public class AzureSignInUpTests : AppTest
     {
-        private readonly StringWriter toasts = new StringWriter();
         private readonly List<string> titles = new List<string>();
 
         public AzureSignInUpTests()
         {
-            Console.SetOut(toasts);
             Properties.Settings.Default.Token = "";
             Properties.Settings.Default.signinstate = false;
         }
@@ -68,8 +66,8 @@ namespace SolriVia.Tests
             Answer("キャンセル", "OK");
             new AzureSignInUp().SignInSignUp().Wait();
             AssertSignedIn();
-            Assert.Contains("ログインをキャンセルしました。", toasts.ToString());
-            Assert.Contains("ログインしました", toasts.ToString());
+            Assert.Contains("ログインをキャンセルしました。", output.ToString());
+            Assert.Contains("ログインしました", output.ToString());
         }
 
         [Fact]
@@ -90,7 +88,7 @@ namespace SolriVia.Tests
             new AzureSignInUp().SignInSignUp().Wait();
             Assert.False(Properties.Settings.Default.signinstate);
             Assert.Equal("", Properties.Settings.Default.Token);
-            Assert.Contains("ログインに失敗しました。", toasts.ToString());
+            Assert.Contains("ログインに失敗しました。", output.ToString());
         }
 
         [Fact]
@@ -105,7 +103,7 @@ namespace SolriVia.Tests
             Assert.Empty(AzureSetting.PublicClientApp.GetAccountsAsync().Result);
             Assert.Equal("", Properties.Settings.Default.Token);
             Assert.False(Properties.Settings.Default.signinstate);
-            Assert.Contains("ログアウトしました。", toasts.ToString());
+            Assert.Contains("ログアウトしました。", output.ToString());
         }
     }
 }

@@ -10,13 +10,6 @@ namespace SolriVia.Tests
 {
     public class CommonTests : AppTest
     {
-        private readonly StringWriter output = new StringWriter();
-
-        public CommonTests()
-        {
-            Console.SetOut(output);
-        }
-
         [Fact]
         public void ToastIsStampedWhenShown()
         {
