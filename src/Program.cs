@@ -36,8 +36,9 @@ namespace SolriVia
                 Application.Run();
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Constants.logger.Error("Main Exception Message:" + ex.Message + " StackTrace:" + ex.StackTrace);
                 return;
             }
             finally

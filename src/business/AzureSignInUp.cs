@@ -110,12 +110,13 @@ namespace SolriVia.business
         /// </summary>
         static void ChangeSigninState(bool flg, string token)
         {
+            // 前バージョンの設定の引き継ぎは、値を設定する前に行う（後に行うと今設定した値が前バージョンの値に戻る）
+            Properties.Settings.Default.Upgrade();
             Constants.localUserSetting.appSettings.accessToken = token;
             Constants.localUserSetting.updLocalUserSetting();
             Properties.Settings.Default.Token = token;
             Properties.Settings.Default.signinstate = flg;
             Properties.Settings.Default.Save();
-            Properties.Settings.Default.Upgrade();
         }
     }
 }

@@ -82,6 +82,8 @@ namespace SolriVia.business
                         //ファイルの読み込み
                         foreach (var file in files)
                         {
+                            // ファイルごとに送信するので、前のファイルのデータは送らない
+                            Constants.ErrorSendData.Clear();
                             string[] lines = System.IO.File.ReadAllLines(file);
                             foreach (string line in lines)
                             {
@@ -138,8 +140,10 @@ namespace SolriVia.business
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    string exceptionMessage = "DataSendOld Exception Message:" + ex.Message + " StackTrace:" + ex.StackTrace;
+                    Constants.logger.Error(exceptionMessage);
                 }
                 finally
                 {

@@ -323,9 +323,17 @@ namespace SolriVia.business
                         }
                         catch
                         {
-                            // On error: move file to Err folder
-                            string errName = Path.Combine(errPath, Path.GetFileName(file));
-                            File.Move(file, errName);
+                            // On error: move file to Err folder (移動できないときは残して次のファイルへ)
+                            try
+                            {
+                                string errName = Path.Combine(errPath, Path.GetFileName(file));
+                                File.Move(file, errName);
+                            }
+                            catch (Exception ex)
+                            {
+                                string exceptionMessage = "PostForFile Exception Message:" + ex.Message + " StackTrace:" + ex.StackTrace;
+                                Constants.logger.Error(exceptionMessage);
+                            }
                         }
                     }
                 }

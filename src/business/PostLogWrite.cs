@@ -11,9 +11,9 @@ namespace SolriVia.business
             // LOG
             try
             {
-                // ログファイル名はシステム時刻+「.json」
+                // ログファイル名はシステム時刻+一意の値+「.json」（同じ秒のファイルを上書きしない）
                 DateTime sysTime = DateTime.Now;
-                string fileName = sysTime.ToString("yyyyMMdd_HHmmss") + ".json";
+                string fileName = sysTime.ToString("yyyyMMdd_HHmmss") + "_" + Guid.NewGuid().ToString("N") + ".json";
 
                 string outPutPath = Path.Combine(Constants.BaseFilePath, "logs", "Send");
 

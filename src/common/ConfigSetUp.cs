@@ -28,10 +28,11 @@ namespace SolriVia.common
         [Conditional("DEBUG")]
         static void debugMode()
         {
+            // 前バージョンの設定の引き継ぎは、値を設定する前に行う
+            Properties.Settings.Default.Upgrade();
             Properties.Settings.Default.INSTALLER_ROOT = Properties.Settings.Default.INSTALLER_ROOT_DEV;
             Properties.Settings.Default.PostURL = Properties.Settings.Default.PostDevURL;
             Properties.Settings.Default.Save();
-            Properties.Settings.Default.Upgrade();
         }
 
         /// <summary>
@@ -49,10 +50,12 @@ namespace SolriVia.common
             if (Properties.Settings.Default.FIRST_RUN_FLG && File.Exists(Constants.InstallerFilePath))
             {
                 XmlSerializer serializer = new XmlSerializer(typeof(LocalUserSettingModel));
-                StreamReader sr = new StreamReader(Constants.InstallerFilePath, Encoding.UTF8);
-                LocalUserSettingModel info = (LocalUserSettingModel)serializer.Deserialize(sr);
-                sr.Close();
-                Constants.localUserSetting = info;
+                using (StreamReader sr = new StreamReader(Constants.InstallerFilePath, Encoding.UTF8))
+                {
+                    LocalUserSettingModel info = (LocalUserSettingModel)serializer.Deserialize(sr);
+                    sr.Close();
+                    Constants.localUserSetting = info;
+                }
             }
 
             // userSetting.xml あるとき　→　localUserSetting.xml がある　→　内容を取得しサインイン状態　を確認する
@@ -61,6 +64,8 @@ namespace SolriVia.common
                 // This loads the file and replaces Constants.localUserSetting, so the token check
                 // below sees the stored values.
                 Constants.localUserSetting.setLocalUserSetting();
+                // 前バージョンの設定の引き継ぎは、サインイン状態とトークンを設定する前に行う
+                Properties.Settings.Default.Upgrade();
                 // A null or empty token is treated as signed out. Otherwise the token is copied to
                 // Settings.Token and the user is marked signed in.
                 if (string.IsNullOrEmpty(Constants.localUserSetting.appSettings.accessToken))
@@ -75,7 +80,6 @@ namespace SolriVia.common
                 // Save persists the flag and token so they are still there the next time the
                 // program starts.
                 Properties.Settings.Default.Save();
-                Properties.Settings.Default.Upgrade();
             }
             // userSetting.xml 無いとき → local デフォルトでファイル作成
             else

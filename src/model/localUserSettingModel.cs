@@ -42,12 +42,14 @@ namespace SolriVia.model
         {
             XmlSerializer serializer = new XmlSerializer(typeof(LocalUserSettingModel));
 
-            StreamReader sr = new StreamReader(Constants.LocalUserSettingPath, Encoding.UTF8);
-            // The shared reference is swapped for a new object, so code still holding the old
-            // instance keeps stale values.
-            LocalUserSettingModel info = (LocalUserSettingModel)serializer.Deserialize(sr);
-            sr.Close();
-            Constants.localUserSetting = info;
+            using (StreamReader sr = new StreamReader(Constants.LocalUserSettingPath, Encoding.UTF8))
+            {
+                // The shared reference is swapped for a new object, so code still holding the old
+                // instance keeps stale values.
+                LocalUserSettingModel info = (LocalUserSettingModel)serializer.Deserialize(sr);
+                sr.Close();
+                Constants.localUserSetting = info;
+            }
         }
         public void updLocalUserSetting()
         {

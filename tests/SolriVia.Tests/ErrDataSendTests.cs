@@ -27,7 +27,7 @@ namespace SolriVia.Tests
         }
 
         [Fact]
-        public void DataSendOldParsesOldLogLinesFromTheRight()
+        public void DataSendOldParsesOldLogLinesFromTheRightAndSendsEachFileOnce()
         {
             Directory.CreateDirectory(LogsDir(Constants.PostErrPath));
             File.WriteAllLines(Path.Combine(LogsDir(Constants.PostErrPath), "old.log"), new[]
@@ -35,11 +35,16 @@ namespace SolriVia.Tests
                 "タイトル, カンマ付き,2026/12/18 09:00:00,pc,app,",
                 "タイトル, カンマ付き,2026/12/18 09:00:01,pc,app,",
             });
+            File.WriteAllLines(Path.Combine(LogsDir(Constants.PostErrPath), "old2.log"), new[] { "B,2026/12/18 10:00:00,pc,app," });
 
             ErrDataSend.DataSendOld();
 
             Assert.Empty(Files(Constants.PostErrPath, "*.log"));
-            var logs = Newtonsoft.Json.Linq.JArray.Parse(server.Requests.Single().Body).Single()["logs"];
+            // ファイルごとに 1 回、そのファイルのレコードだけ (1 件だけのファイルも)
+            Assert.Equal(2, server.Requests.Count);
+            var records = server.Requests.SelectMany(r => Newtonsoft.Json.Linq.JArray.Parse(r.Body)).ToList();
+            Assert.Equal(new[] { "B", "タイトル, カンマ付き" }, records.Select(r => (string)r["logs"]["windowTitle"]).OrderBy(t => t, System.StringComparer.Ordinal));
+            var logs = records.Single(r => (string)r["logs"]["windowTitle"] != "B")["logs"];
             Assert.Equal("タイトル, カンマ付き", (string)logs["windowTitle"]);
             Assert.Equal("2026/12/18 09:00:01", (string)logs["end_time"]);
             Assert.Equal("pc", (string)logs["machineName"]);

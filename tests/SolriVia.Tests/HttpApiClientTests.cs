@@ -38,11 +38,15 @@ namespace SolriVia.Tests
             Assert.Equal("Bearer token-1", server.Requests.Single().Authorization);
             AssertGrouped(server.Requests.Single().Body);
 
+            // 同じ秒に 2 回断られても、失敗ファイルは別々に残る
             server.Status = 401;
             AddRows();
             new HttpApiClient().Post(null, EventArgs.Empty);
             WaitFor(() => Files(Constants.PostErrPath).Length == 1);
-            AssertGrouped(File.ReadAllText(Files(Constants.PostErrPath)[0]));
+            AddRows();
+            new HttpApiClient().Post(null, EventArgs.Empty);
+            WaitFor(() => Files(Constants.PostErrPath).Length == 2);
+            Assert.All(Files(Constants.PostErrPath), file => AssertGrouped(File.ReadAllText(file)));
         }
 
         [Fact]
