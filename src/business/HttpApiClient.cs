@@ -26,6 +26,9 @@ namespace SolriVia.business
                 else
                     postValueList = CreatePostdata();
 
+                // 送信データにした行を消す（送信を待つ間に記録した行は次の送信に残す）
+                Constants.SendData.Clear();
+
                 int chunkSize = 100;
 
                 var batches = postValueList
@@ -89,7 +92,6 @@ namespace SolriVia.business
                     }
                     finally
                     {
-                        Constants.SendData.Clear();
                         HttpClient.Dispose();
                     }
                 }

@@ -34,9 +34,13 @@ namespace SolriVia.Tests
         {
             AddRows();
             new HttpApiClient().Post(null, EventArgs.Empty);
-            WaitFor(() => Files(Constants.PostLogPath).Length == 1 && Constants.SendData.Count == 0);
+            // 送信を待つ間に記録した行は、次の送信まで残る
+            Constants.SendData.Add(new[] { "C", "2026/12/18 09:00:03", "pc", "app" });
+            WaitFor(() => Files(Constants.PostLogPath).Length == 1);
             Assert.Equal("Bearer token-1", server.Requests.Single().Authorization);
             AssertGrouped(server.Requests.Single().Body);
+            Assert.Equal("C", Constants.SendData.Single()[0]);
+            Constants.SendData.Clear();
 
             // 同じ秒に 2 回断られても、失敗ファイルは別々に残る
             server.Status = 401;
