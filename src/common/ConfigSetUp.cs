@@ -53,7 +53,6 @@ namespace SolriVia.common
                 using (StreamReader sr = new StreamReader(Constants.InstallerFilePath, Encoding.UTF8))
                 {
                     LocalUserSettingModel info = (LocalUserSettingModel)serializer.Deserialize(sr);
-                    sr.Close();
                     Constants.localUserSetting = info;
                 }
             }

@@ -47,7 +47,6 @@ namespace SolriVia.model
                 // The shared reference is swapped for a new object, so code still holding the old
                 // instance keeps stale values.
                 LocalUserSettingModel info = (LocalUserSettingModel)serializer.Deserialize(sr);
-                sr.Close();
                 Constants.localUserSetting = info;
             }
         }
