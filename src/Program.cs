@@ -1,9 +1,7 @@
 using System;
 using System.Windows.Forms;
 using SolriVia.common;
-using Microsoft.ApplicationInsights.Extensibility;
 using System.Threading;
-using Microsoft.ApplicationInsights;
 
 namespace SolriVia
 {
