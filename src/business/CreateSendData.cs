@@ -10,7 +10,7 @@ namespace SolriVia.business
         {
             // 成功確認用ファイルの作成（送信前）
             string beforeFileName = DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".json";
-            string beforePath = Path.Combine(Constants.BaseFilePath, "logs", "BeforePost");
+            string beforePath = Path.Combine(Constants.BaseFilePath, Constants.logs, Constants.BeforePostPath);
             string beforeName = Path.Combine(beforePath, beforeFileName);
 
             try

@@ -14,8 +14,8 @@ namespace SolriVia.business
         public static void DataSend()
         {
             //失敗したデータの送信 (失敗フォルダが無ければ作成)
-            Directory.CreateDirectory(Path.Combine(Constants.BaseFilePath, "logs", "Err"));
-            var files = Directory.EnumerateFiles(Path.Combine(Constants.BaseFilePath, "logs", "Err"), "*.json");
+            Directory.CreateDirectory(Path.Combine(Constants.BaseFilePath, Constants.logs, Constants.PostErrPath));
+            var files = Directory.EnumerateFiles(Path.Combine(Constants.BaseFilePath, Constants.logs, Constants.PostErrPath), "*.json");
             if (files.Count() > 0)
             {
                 try
@@ -71,8 +71,8 @@ namespace SolriVia.business
         public static void DataSendOld()
         {
             //失敗したデータの送信 (失敗フォルダが無ければ作成)
-            Directory.CreateDirectory(Path.Combine(Constants.BaseFilePath, "logs", "Err"));
-            var files = Directory.EnumerateFiles(Path.Combine(Constants.BaseFilePath, "logs", "Err"), "*.log");
+            Directory.CreateDirectory(Path.Combine(Constants.BaseFilePath, Constants.logs, Constants.PostErrPath));
+            var files = Directory.EnumerateFiles(Path.Combine(Constants.BaseFilePath, Constants.logs, Constants.PostErrPath), "*.log");
             if (files.Count() != 0)
             {
                 try

@@ -16,7 +16,7 @@ namespace SolriVia.business
                 string fileName = sysTime.ToString("yyyyMMdd_HHmmss") + "_" + Guid.NewGuid().ToString("N") + ".json";
 
                 // フォルダチェック
-                string outPutPath = Path.Combine(Constants.BaseFilePath, "logs", "Err");
+                string outPutPath = Path.Combine(Constants.BaseFilePath, Constants.logs, Constants.PostErrPath);
 
                 if (!Directory.Exists(outPutPath))
                 {

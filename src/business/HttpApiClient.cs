@@ -274,9 +274,9 @@ namespace SolriVia.business
         {
             try
             {
-                string beforePath = Path.Combine(Constants.BaseFilePath, "logs", "BeforePost");
-                string afterPath = Path.Combine(Constants.BaseFilePath, "logs", "Send");
-                string errPath = Path.Combine(Constants.BaseFilePath, "logs", "Err");
+                string beforePath = Path.Combine(Constants.BaseFilePath, Constants.logs, Constants.BeforePostPath);
+                string afterPath = Path.Combine(Constants.BaseFilePath, Constants.logs, Constants.PostLogPath);
+                string errPath = Path.Combine(Constants.BaseFilePath, Constants.logs, Constants.PostErrPath);
 
                 //成功・失敗フォルダ作成
                 Directory.CreateDirectory(afterPath);

@@ -15,7 +15,7 @@ namespace SolriVia.business
                 DateTime sysTime = DateTime.Now;
                 string fileName = sysTime.ToString("yyyyMMdd_HHmmss") + "_" + Guid.NewGuid().ToString("N") + ".json";
 
-                string outPutPath = Path.Combine(Constants.BaseFilePath, "logs", "Send");
+                string outPutPath = Path.Combine(Constants.BaseFilePath, Constants.logs, Constants.PostLogPath);
 
                 if (!Directory.Exists(outPutPath))
                 {
