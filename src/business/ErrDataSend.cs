@@ -93,34 +93,34 @@ namespace SolriVia.business
                                 Encoding enc = Encoding.GetEncoding("Shift_JIS");
                                 byte[] buf = enc.GetBytes(tempData);
                                 int colum = 0;
-                                string[] temps = new string[4];
+                                string[] fields = new string[4];
                                 string[] data = new string[4];
                                 int strLength = buf.Length;
-                                int str = 0;
+                                int fieldLength = 0;
                                 for (int num = buf.Length; num > 0; num--)
                                 {
                                     if (colum < 3)
                                     {
                                         if (enc.GetString(buf, num - 1, 1) == ",")
                                         {
-                                            str = strLength - num;
-                                            temps[colum] = enc.GetString(buf, strLength - str, str);
-                                            strLength = strLength - str - 1;
+                                            fieldLength = strLength - num;
+                                            fields[colum] = enc.GetString(buf, strLength - fieldLength, fieldLength);
+                                            strLength = strLength - fieldLength - 1;
                                             colum++;
                                         }
                                     }
                                     else
                                     {
-                                        temps[colum] = enc.GetString(buf, 0, strLength);
+                                        fields[colum] = enc.GetString(buf, 0, strLength);
                                         colum = 0;
                                         break;
                                     }
                                 }
 
-                                data[0] = temps[3];
-                                data[1] = temps[2];
-                                data[2] = temps[1];
-                                data[3] = temps[0];
+                                data[0] = fields[3];
+                                data[1] = fields[2];
+                                data[2] = fields[1];
+                                data[3] = fields[0];
 
                                 Constants.ErrorSendData.Add(data);
                             }
@@ -161,39 +161,39 @@ namespace SolriVia.business
         {
             List<Dictionary<string, object>> postValueList = new List<Dictionary<string, object>>();
 
-            String userName = "";
+            String windowTitle = "";
             string[] tempData = new string[6];
             Int32 myCount = 0;
-            Boolean temp = false;
+            Boolean hasGroup = false;
             foreach (string[] data in Constants.ErrorSendData)
             {
-                if (userName == "")
+                if (windowTitle == "")
                 {
-                    userName = data[0];
+                    windowTitle = data[0];
                     myCount++;
-                    tempData[0] = userName;
+                    tempData[0] = windowTitle;
                     tempData[1] = data[1];
                     tempData[2] = data[1];
                     tempData[3] = data[2];
                     tempData[4] = data[3];
                     tempData[5] = myCount.ToString();
-                    temp = true;
+                    hasGroup = true;
                 }
-                else if (userName != data[0])
+                else if (windowTitle != data[0])
                 {
                     var model = new PostDataModel(tempData);
                     postValueList.Add(model.Postdata);
 
-                    userName = data[0];
+                    windowTitle = data[0];
                     myCount = 1;
-                    tempData[0] = userName;
+                    tempData[0] = windowTitle;
                     tempData[1] = data[1];
                     tempData[2] = data[1];
                     tempData[3] = data[2];
                     tempData[4] = data[3];
                     tempData[5] = myCount.ToString();
 
-                    temp = true;
+                    hasGroup = true;
                 }
                 else
                 {
@@ -201,11 +201,11 @@ namespace SolriVia.business
                     tempData[2] = data[1];
                     tempData[5] = myCount.ToString();
 
-                    temp = true;
+                    hasGroup = true;
                 }
             }
 
-            if (temp)
+            if (hasGroup)
             {
                 var model = new PostDataModel(tempData);
                 postValueList.Add(model.Postdata);

@@ -172,39 +172,39 @@ namespace SolriVia.business
 
             try
             {
-                String userName = "";
+                String windowTitle = "";
                 string[] tempData = new string[6];
                 Int32 myCount = 0;
-                Boolean temp = false;
+                Boolean hasGroup = false;
                 foreach (string[] data in Constants.SendData)
                 {
-                    if (userName == "")
+                    if (windowTitle == "")
                     {
-                        userName = data[0];
+                        windowTitle = data[0];
                         myCount++;
-                        tempData[0] = userName;
+                        tempData[0] = windowTitle;
                         tempData[1] = data[1];
                         tempData[2] = data[1];
                         tempData[3] = data[2];
                         tempData[4] = data[3];
                         tempData[5] = myCount.ToString();
-                        temp = true;
+                        hasGroup = true;
                     }
-                    else if (userName != data[0])
+                    else if (windowTitle != data[0])
                     {
                         var model = new PostDataModel(tempData);
                         postValueList.Add(model.Postdata);
 
-                        userName = data[0];
+                        windowTitle = data[0];
                         myCount = 1;
-                        tempData[0] = userName;
+                        tempData[0] = windowTitle;
                         tempData[1] = data[1];
                         tempData[2] = data[1];
                         tempData[3] = data[2];
                         tempData[4] = data[3];
                         tempData[5] = myCount.ToString();
 
-                        temp = true;
+                        hasGroup = true;
                     }
                     else
                     {
@@ -212,11 +212,11 @@ namespace SolriVia.business
                         tempData[2] = data[1];
                         tempData[5] = myCount.ToString();
 
-                        temp = true;
+                        hasGroup = true;
                     }
                 }
 
-                if (temp)
+                if (hasGroup)
                 {
                     var model = new PostDataModel(tempData);
                     postValueList.Add(model.Postdata);
@@ -236,13 +236,13 @@ namespace SolriVia.business
         {
             List<Dictionary<string, object>> postValueList = new List<Dictionary<string, object>>();
 
-            String userName = "";
+            String windowTitle = "";
             string[] tempData = new string[6];
 
             foreach (string[] data in Constants.SendData)
             {
-                userName = data[0];
-                tempData[0] = userName;
+                windowTitle = data[0];
+                tempData[0] = windowTitle;
                 tempData[1] = data[1];
                 tempData[2] = data[1];
                 tempData[3] = data[2];
