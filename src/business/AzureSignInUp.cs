@@ -16,7 +16,7 @@ namespace SolriVia.business
     {
         public async Task SignInSignUp()
         {
-            Nortification Nortification = new Nortification();
+            Nortification msg = new Nortification();
             AuthenticationResult authResult = null;
             IPublicClientApplication app = AzureSetting.PublicClientApp;
             try
@@ -27,7 +27,7 @@ namespace SolriVia.business
                 authResult = app.AcquireTokenInteractive(AzureSetting.ApiScopes).ExecuteAsync().GetAwaiter().GetResult();
                 // The ID token from the result is what gets stored as the access token.
                 ChangeSigninState(true, authResult.IdToken);
-                Nortification.InfoToast("ログインしました");
+                msg.InfoToast("ログインしました");
             }
             catch (MsalException ex)
             {
@@ -48,13 +48,13 @@ namespace SolriVia.business
                     else if (ex.Message.Contains("AADB2C90091"))
                     {
                         // A cancelled login shows a toast and then opens the sign-in window again.
-                        Nortification.InfoToast("ログインをキャンセルしました。");
+                        msg.InfoToast("ログインをキャンセルしました。");
                         SignInSignUp();
                     }
                     else
                     {
                         ChangeSigninState(false, string.Empty);
-                        Nortification.InfoToast("ログインに失敗しました。");
+                        msg.InfoToast("ログインに失敗しました。");
                     }
                 }
                 catch (Exception innerEx)
@@ -62,7 +62,7 @@ namespace SolriVia.business
                     // If the reset flow or the restart throws, the user is recorded as signed out
                     // and the error is logged.
                     ChangeSigninState(false, string.Empty);
-                    Nortification.InfoToast("ログインに失敗しました。");
+                    msg.InfoToast("ログインに失敗しました。");
                     string innerMessage = "SignInSignUp Exception Message:" + innerEx.Message + " StackTrace:" + innerEx.StackTrace;
                     Constants.logger.Error(innerMessage);
                 }
@@ -71,7 +71,7 @@ namespace SolriVia.business
             {
                 // Failures that are not identity-service errors are logged, but the stored sign-in
                 // state is left unchanged.
-                Nortification.InfoToast("ログインに失敗しました。");
+                msg.InfoToast("ログインに失敗しました。");
                 string message = "SignInSignUp Exception Message:" + ex.Message + " StackTrace:" + ex.StackTrace;
                 Constants.logger.Error(message);
             }
@@ -79,7 +79,7 @@ namespace SolriVia.business
 
         public async Task SignOut()
         {
-            Nortification Nortification = new Nortification();
+            Nortification msg = new Nortification();
             // This runs outside the try, so a failure while listing accounts reaches the caller
             // instead of being toasted.
             var accounts = await AzureSetting.PublicClientApp.GetAccountsAsync();
@@ -93,11 +93,11 @@ namespace SolriVia.business
                     accounts = await AzureSetting.PublicClientApp.GetAccountsAsync();
                 }
                 ChangeSigninState(false, string.Empty);
-                Nortification.InfoToast("ログアウトしました。");
+                msg.InfoToast("ログアウトしました。");
             }
             catch (Exception ex)
             {
-                Nortification.InfoToast("ログアウトに失敗しました。");
+                msg.InfoToast("ログアウトに失敗しました。");
                 string message = "SignOut Exception Message:" + ex.Message + " StackTrace:" + ex.StackTrace;
                 Constants.logger.Error(message);
             }

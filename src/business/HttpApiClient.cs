@@ -37,16 +37,16 @@ namespace SolriVia.business
 
                 foreach (var chunk in batches)
                 {
-                    HttpClient HttpClient = new HttpClient();
+                    HttpClient httpClient = new HttpClient();
                     string jsonPostData = CreateJson(chunk.ToList());
                     try
                     {
                         // JSONデータの作成
                         StringContent content = new StringContent(jsonPostData, Encoding.UTF8, "application/json");
                         // ヘッダー追加
-                        HttpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Properties.Settings.Default.Token);
+                        httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Properties.Settings.Default.Token);
                         // Post送信
-                        HttpResponseMessage response = await HttpClient.PostAsync(Properties.Settings.Default.PostURL, content);
+                        HttpResponseMessage response = await httpClient.PostAsync(Properties.Settings.Default.PostURL, content);
 
                         content.Dispose();
 
@@ -91,7 +91,7 @@ namespace SolriVia.business
                     }
                     finally
                     {
-                        HttpClient.Dispose();
+                        httpClient.Dispose();
                     }
                 }
             }
@@ -115,7 +115,7 @@ namespace SolriVia.business
                 .Select(g => g.Select(x => x.v));
 
             //Post
-            using (HttpClient HttpClient = new HttpClient())
+            using (HttpClient httpClient = new HttpClient())
             {
                 foreach (var chunk in batches)
                 {
@@ -126,9 +126,9 @@ namespace SolriVia.business
                         StringContent content = new StringContent(jsonPostData, Encoding.UTF8, "application/json");
                         Constants.logger.Info(jsonPostData);
                         //ヘッダー追加
-                        HttpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Properties.Settings.Default.Token);
+                        httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Properties.Settings.Default.Token);
                         //Post送信
-                        HttpResponseMessage response = HttpClient.PostAsync(Properties.Settings.Default.PostURL, content).GetAwaiter().GetResult();
+                        HttpResponseMessage response = httpClient.PostAsync(Properties.Settings.Default.PostURL, content).GetAwaiter().GetResult();
 
                         content.Dispose();
 
