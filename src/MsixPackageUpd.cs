@@ -24,7 +24,7 @@ namespace SolriVia
             PackageUpdateAvailabilityResult checkResult =
                 await package.CheckUpdateAvailabilityAsync();
             
-            Constants.logger.Info($"Check result is {checkResult.Availability.ToString()}");
+            Constants.logger.Info($"Check result is {checkResult.Availability}");
             Constants.logger.Info("target url : " + appInstallerUrlStr);
 
         switch (checkResult.Availability)
@@ -36,7 +36,7 @@ namespace SolriVia
                     msg.InfoToast("最新バージョンにアップデートします。Arkを再起動...");
                     AddPackageByAppInstallerOptions options = Windows.Management.Deployment.AddPackageByAppInstallerOptions.ForceTargetAppShutdown;
                     RelaunchHelper.RegisterApplicationRestart(null, RelaunchHelper.RestartFlags.NONE);
-                    DeploymentResult result = await pm.AddPackageByAppInstallerFileAsync(new Uri(appInstallerUrlStr),
+                    await pm.AddPackageByAppInstallerFileAsync(new Uri(appInstallerUrlStr),
                         options, packageVolume);
                     break;
 

@@ -8,7 +8,7 @@ namespace SolriVia
         public PostDataModel(string[] rowdata)
         {
             Postdata.Add(Constants.logs, new LogsModel(rowdata));
-            Postdata.Add("version", Constants.version.ToString());
+            Postdata.Add("version", Constants.version);
         }
 
         public Dictionary<string, object> Postdata { get; set; } = new Dictionary<string, object>();

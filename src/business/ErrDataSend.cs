@@ -22,9 +22,6 @@ namespace SolriVia.business
                 {
                     using (HttpClient httpClient = new HttpClient())
                     {
-                        int successCount = 0;
-                        int failCount = 0;
-
                         foreach (string file in files)
                         {
                             string jsonContent = File.ReadAllText(file);
@@ -39,19 +36,16 @@ namespace SolriVia.business
 
                                 // Success: delete the file
                                 File.Delete(file);
-                                successCount++;
                             }
                             catch (HttpRequestException ex)
                             {
                                 string exceptionMessage = "DataSend HttpRequestException Message:" + ex.Message + " StackTrace:" + ex.StackTrace;
                                 Constants.logger.Error(exceptionMessage);
-                                failCount++;
                             }
                             catch (Exception ex)
                             {
                                 string exceptionMessage = "DataSend HttpRequestException Message:" + ex.Message + " StackTrace:" + ex.StackTrace;
                                 Constants.logger.Error(exceptionMessage);
-                                failCount++;
                             }
                         }
                     }

@@ -17,7 +17,7 @@ namespace SolriVia.business
             try
             {
                 // JSON INPUT
-                List<Dictionary<string, object>> postValueList = new List<Dictionary<string, object>>();
+                List<Dictionary<string, object>> postValueList;
 
                 // CreatePostData
                 if (Constants.SendData.Count == 1)
@@ -286,9 +286,6 @@ namespace SolriVia.business
                     return;
 
                 var files = Directory.EnumerateFiles(beforePath, "*.json");
-
-                if (string.IsNullOrEmpty(Properties.Settings.Default.Token))
-                    return;
 
                 using (HttpClient httpClient = new HttpClient())
                 {
