@@ -92,10 +92,6 @@ namespace Windows.Management.Deployment
     {
     }
 
-    public sealed class DeploymentResult
-    {
-    }
-
     public sealed class PackageManager
     {
         public Package FindPackageForUser(string userSecurityId, string packageFullName)
@@ -108,10 +104,10 @@ namespace Windows.Management.Deployment
             return new PackageVolume();
         }
 
-        public Task<DeploymentResult> AddPackageByAppInstallerFileAsync(Uri appInstallerFileUri, AddPackageByAppInstallerOptions options, PackageVolume targetVolume)
+        public Task AddPackageByAppInstallerFileAsync(Uri appInstallerFileUri, AddPackageByAppInstallerOptions options, PackageVolume targetVolume)
         {
             Console.WriteLine("[appinstaller] install from " + appInstallerFileUri + " with " + options);
-            return Task.FromResult(new DeploymentResult());
+            return Task.CompletedTask;
         }
     }
 }
